@@ -1,0 +1,383 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc;
+using RestAPI.Database;
+using RestAPI.Models;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+
+namespace RestAPI.Controllers
+{
+    [Produces("application/json")]
+    [Route("api/JobOffer")]
+    public class JobOfferController : Controller
+    {
+        [HttpGet]
+        public IActionResult Get()
+        {
+            List<JobOffer> jobOffers =
+                DataManager.Instance.JobOffers.Where(jobOffer => jobOffer.Disabled == null).ToList();
+            if (jobOffers.Count > 0)
+                return StatusCode(200, JsonConvert.SerializeObject(jobOffers));
+            return StatusCode(204);
+        }
+
+        [HttpGet("Teacher")]
+        public IActionResult TeacherGet()
+        {
+            List<JobOffer> jobOffers = DataManager.Instance.JobOffers;
+
+            if (jobOffers.Count > 0)
+                return StatusCode(200, JsonConvert.SerializeObject(jobOffers));
+            return StatusCode(204);
+        }
+
+        [HttpPost]
+        public IActionResult Post([FromBody] JobOffer value)
+        {
+            using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+            {
+                connection.Open();
+                MySqlCommand sqlCommandPdf = new MySqlCommand
+                {
+                    CommandText = "INSERT INTO PDF(Datei) VALUES(@Datei)"
+                };
+                sqlCommandPdf.Parameters.AddWithValue("Datei", value.Pdf.File);
+                sqlCommandPdf.Connection = connection;
+
+                if (sqlCommandPdf.ExecuteNonQuery() != 1)
+                    return StatusCode(304);
+            }
+
+            using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+            {
+                connection.Open();
+                MySqlCommand sqlCommand = new MySqlCommand
+                {
+                    CommandText =
+                        "INSERT INTO Stellenangebot(Firma_Id,Stellenart_Id,Einstelldatum,PDF_Id,Deaktiviert) VALUES(@Firma_Id,@Stellenart_Id,@Einstelldatum,(SELECT MAX(Id) FROM PDF),NULL)"
+                };
+                sqlCommand.Parameters.AddWithValue("Firma_Id", value.Company.Id);
+                sqlCommand.Parameters.AddWithValue("Stellenart_Id", value.JobType.Id);
+                sqlCommand.Parameters.AddWithValue("Einstelldatum", value.DateOfEmployment);
+                sqlCommand.Connection = connection;
+
+                if (sqlCommand.ExecuteNonQuery() != 1)
+                    return StatusCode(304);
+
+                DataManager.Instance.GetData();
+            }
+            if (value.Graduations.Any())
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = value.Graduations.Aggregate("INSERT INTO Stellenangebot_Abschluss (Stellenangebot_Id,Abschluss_Id) VALUES",
+                        (current, graduation) =>
+                            current + "((SELECT MAX(Id) FROM Stellenangebot)," + graduation.Id + "),");
+                    command = command.Remove(command.Length - 1);
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() != value.Graduations.Count())
+                        return StatusCode(304);
+                }
+            }
+            if (value.FieldsOfActivities.Any())
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = value.FieldsOfActivities.Aggregate("INSERT INTO Stellenangebot_Taetigkeitsfeld (Stellenangebot_Id,Taetigkeitsfeld_Id) VALUES",
+                        (current, fieldOfActivity) =>
+                            current + "((SELECT MAX(Id) FROM Stellenangebot)," + fieldOfActivity.Id + "),");
+                    command = command.Remove(command.Length - 1);
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() != value.FieldsOfActivities.Count())
+                        return StatusCode(304);
+                }
+            }
+            if (value.Slogans.Any() && !CreateSlogan(value).Result)
+                return StatusCode(304);
+
+            DataManager.Instance.GetData();
+            return StatusCode(201);
+        }
+
+        private async Task<bool> CreateSlogan(JobOffer value)
+        {
+            using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+            {
+                connection.Open();
+                MySqlCommand sqlCommand = new MySqlCommand
+                {
+                    Connection = connection
+                };
+                string sqlCommandText = "INSERT INTO Schluesselwort(Wort) VALUES";
+                for (int i = 0; i < value.Slogans.Count; i++)
+                {
+                    sqlCommandText += "(@Wort" + i + "),";
+                    sqlCommand.Parameters.AddWithValue("Wort" + i, value.Slogans[i].Word);
+                }
+                sqlCommand.CommandText = sqlCommandText.Remove(sqlCommandText.Length - 1);
+
+                if (await sqlCommand.ExecuteNonQueryAsync() != value.Slogans.Count)
+                    return false;
+            }
+
+            using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+            {
+                connection.Open();
+                MySqlCommand sqlCommand = new MySqlCommand
+                {
+                    Connection = connection
+                };
+                string sqlCommandText = "INSERT INTO Stellenangebot_Schluesselwort(Stellenangebot_Id,Schluesselwort_Id) VALUES";
+                for (int i = 0; i < value.Slogans.Count; i++)
+                {
+                    sqlCommandText += "((SELECT MAX(ID)FROM Stellenangebot),(SELECT ID FROM Schluesselwort WHERE Wort = @Wort" + i + " LIMIT 1)),";
+                    sqlCommand.Parameters.AddWithValue("Wort" + i, value.Slogans[i].Word);
+                }
+                sqlCommandText = sqlCommandText.Remove(sqlCommandText.Length - 1);
+                sqlCommand.CommandText = sqlCommandText;
+
+                if (await sqlCommand.ExecuteNonQueryAsync() != value.Slogans.Count)
+                    return false;
+            }
+            return true;
+        }
+
+        [HttpPut("{id}")]
+        public IActionResult Put(int id, [FromBody] JobOffer value)
+        {
+            using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+            {
+                connection.Open();
+                MySqlCommand sqlCommand = new MySqlCommand
+                {
+                    CommandText = "UPDATE PDF SET Datei = @Datei WHERE Id = @Id"
+                };
+                sqlCommand.Parameters.AddWithValue("Datei", value.Pdf.File);
+                sqlCommand.Parameters.AddWithValue("Id", value.Pdf.Id);
+                sqlCommand.Connection = connection;
+
+                if(sqlCommand.ExecuteNonQuery() == 0)
+                    return StatusCode(304);
+            }
+            using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+            {
+                connection.Open();
+                MySqlCommand sqlCommand = new MySqlCommand
+                {
+                    CommandText = "UPDATE Stellenangebot SET Firma_Id = @Firma_Id, Einstelldatum = @Einstelldatum, PDF_Id = @PDF_Id , Stellenart_Id =@Stellenart_Id WHERE Id = @Id"
+                };
+                sqlCommand.Parameters.AddWithValue("Firma_Id", value.Company.Id);
+                sqlCommand.Parameters.AddWithValue("Einstelldatum", value.DateOfEmployment);
+                sqlCommand.Parameters.AddWithValue("Stellenart_Id", value.JobType.Id);
+                sqlCommand.Parameters.AddWithValue("PDF_Id", value.Pdf.Id);
+                sqlCommand.Parameters.AddWithValue("Id", value.Id);
+                sqlCommand.Connection = connection;
+
+                if (sqlCommand.ExecuteNonQuery() == 0)
+                    return StatusCode(304);
+
+                DataManager.Instance.GetData();
+            }
+            List<Graduation> deletedGraduations =
+                DataManager.Instance.JobOffers.Find(offer => offer.Id == value.Id).Graduations.Where(
+                    graduation => !value.Graduations.Contains(graduation)).ToList();
+            List<Graduation> insertedGraduations = value.Graduations.Where(graduation => !DataManager.Instance.JobOffers.Find(offer => offer.Id == value.Id).Graduations.Contains(graduation)).ToList();
+            if (insertedGraduations.Count != 0)
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = insertedGraduations.Aggregate("INSERT INTO Stellenangebot_Abschluss(Stellenangebot_Id,Abschluss_Id) VALUES",
+                        (current, graduation) =>
+                            current + "(" + value.Id + "," + graduation.Id + "),");
+                    command = command.Remove(command.Length - 1);
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() == 0)
+                        return StatusCode(304);
+                }
+            }
+            if (deletedGraduations.Count != 0)
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = "DELETE FROM Stellenangebot_Abschluss WHERE Stellenangebot_Id = " + value.Id +
+                                     " AND Abschluss_Id IN (";
+                    command = deletedGraduations.Aggregate(command, (current, graduation) => current + graduation.Id + ",");
+                    command = command.Remove(command.Length - 1);
+                    command += ")";
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() == 0)
+                        return StatusCode(304);
+                }
+            }
+            List<FieldOfActivity> deletedFieldsOfActivities =
+                DataManager.Instance.JobOffers.Find(offer => offer.Id == value.Id).FieldsOfActivities.Where(
+                    activity => !value.FieldsOfActivities.Contains(activity)).ToList();
+            List<FieldOfActivity> insertedFieldsOfActivities = value.FieldsOfActivities.Where(activity => !DataManager.Instance.JobOffers.Find(offer => offer.Id == value.Id).FieldsOfActivities.Contains(activity)).ToList();
+            if (insertedFieldsOfActivities.Count != 0)
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = insertedFieldsOfActivities.Aggregate("INSERT INTO Stellenangebot_Taetigkeitsfeld(Stellenangebot_Id,Taetigkeitsfeld_Id) VALUES",
+                        (current, fieldOfActivity) =>
+                            current + "(" + value.Id + "," + fieldOfActivity.Id + "),");
+                    command = command.Remove(command.Length - 1);
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() == 0)
+                        return StatusCode(304);
+                }
+            }
+            if (deletedFieldsOfActivities.Count != 0)
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = "DELETE FROM Stellenangebot_Taetigkeitsfeld WHERE Stellenangebot_Id = " + value.Id +
+                                     " AND Taetigkeitsfeld_Id IN (";
+                    foreach (FieldOfActivity fieldOfActivity in deletedFieldsOfActivities)
+                    {
+                        command += fieldOfActivity.Id + ",";
+                    }
+                    command = command.Remove(command.Length - 1);
+                    command += ")";
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() == 0)
+                        return StatusCode(304);
+                }
+            }
+            List<Slogan> deletedSlogans =
+                DataManager.Instance.JobOffers.Find(offer => offer.Id == value.Id).Slogans.Where(
+                    slogan => !value.Slogans.Contains(slogan)).ToList();
+            List<Slogan> insertedSlogans = value.Slogans.Where(slogan => !DataManager.Instance.JobOffers.Find(offer => offer.Id == value.Id).Slogans.Contains(slogan)).ToList();
+
+            if (insertedSlogans.Count != 0)
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = "INSERT INTO Schluesselwort(Wort) VALUES";
+                    for (int i = 0; i < insertedSlogans.Count; i++)
+                    {
+                        command += "(@Wort" + i + "),";
+                        sqlCommand.Parameters.AddWithValue("Wort" + i, insertedSlogans[i].Word);
+                    }
+                    command = command.Remove(command.Length - 1);
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() == 0)
+                        return StatusCode(304);
+                }
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = "INSERT INTO Stellenangebot_Schluesselwort(Stellenangebot_Id,Schluesselwort_Id) VALUES";
+                    for (int i = 0; i < insertedSlogans.Count; i++)
+                    {
+                        command += "(" + value.Id + ",(SELECT ID FROM Schluesselwort WHERE Wort = @Wort" + i + ")),";
+                        sqlCommand.Parameters.AddWithValue("Wort" + i, insertedSlogans[i].Word);
+                    }
+                    command = command.Remove(command.Length - 1);
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() == 0)
+                        return StatusCode(304);
+                }
+            }
+            if (deletedSlogans.Count != 0)
+            {
+                using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+                {
+                    connection.Open();
+                    MySqlCommand sqlCommand = new MySqlCommand();
+                    string command = "DELETE FROM Schluesselwort WHERE Wort IN (";
+                    for (int i = 0; i < deletedSlogans.Count; i++)
+                    {
+                        command += "@Wort" + i + ",";
+                        sqlCommand.Parameters.AddWithValue("Wort" + i, deletedSlogans[i].Word);
+                    }
+                    command = command.Remove(command.Length - 1);
+                    command += ")";
+                    sqlCommand.CommandText = command;
+                    sqlCommand.Connection = connection;
+
+                    if (sqlCommand.ExecuteNonQuery() == 0)
+                        return StatusCode(304);
+                }
+            }
+
+            DataManager.Instance.GetData();
+            return StatusCode(200);
+        }
+
+        [HttpPut("activate/{id}")]
+        public IActionResult Activate(int id)
+        {
+            using (MySqlConnection connection = DBZugriff.Instance.GetMySqlConnection())
+            {
+                connection.Open();
+                MySqlCommand sqlCommandDeactivateJobOffer = new MySqlCommand
+                {
+                    CommandText = "UPDATE Stellenangebot SET Deaktiviert = @Deaktiviert WHERE Id = @Id"
+                };
+                sqlCommandDeactivateJobOffer.Parameters.AddWithValue("Id", id);
+                sqlCommandDeactivateJobOffer.Parameters.AddWithValue("Deaktiviert", DBNull.Value);
+                sqlCommandDeactivateJobOffer.Connection = connection;
+
+                if (sqlCommandDeactivateJobOffer.ExecuteNonQuery() == 0)
+                    return StatusCode(304);
+                DataManager.Instance.GetData();
+                return StatusCode(200);
+            }
+        }
+
+        [HttpDelete("{id}")]
+        public IActionResult Delete(int id)
+        {
+            using (MySqlConnection connection = DBZugriff.Instance.GetMySqlConnection())
+            {
+                connection.Open();
+                MySqlCommand sqlCommandDeactivateJobOffer = new MySqlCommand
+                {
+                    CommandText = "UPDATE Stellenangebot SET Deaktiviert = @Deaktiviert WHERE Id = @Id"
+                };
+                sqlCommandDeactivateJobOffer.Parameters.AddWithValue("Id", id);
+                sqlCommandDeactivateJobOffer.Parameters.AddWithValue("Deaktiviert", DateTime.Today);
+                sqlCommandDeactivateJobOffer.Connection = connection;
+
+                if (sqlCommandDeactivateJobOffer.ExecuteNonQuery() == 0)
+                    return StatusCode(304);
+                DataManager.Instance.GetData();
+                return StatusCode(200);
+            }
+        }
+    }
+}
