@@ -1,0 +1,7 @@
+namespace RestAPI.Models
+{
+    public class Company
+    {
+        public int Id { get; set; }
+    }
+}
