@@ -301,7 +301,7 @@ namespace RestAPI.Controllers
                     string command = "INSERT INTO Stellenangebot_Schluesselwort(Stellenangebot_Id,Schluesselwort_Id) VALUES";
                     for (int i = 0; i < insertedSlogans.Count; i++)
                     {
-                        command += "(" + value.Id + ",(SELECT ID FROM Schluesselwort WHERE Wort = @Wort" + i + ")),";
+                        command += "(" + value.Id + ",(SELECT ID FROM Schluesselwort WHERE Wort = @Wort" + i + " LIMIT 1)),";
                         sqlCommand.Parameters.AddWithValue("Wort" + i, insertedSlogans[i].Word);
                     }
                     command = command.Remove(command.Length - 1);
