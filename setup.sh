@@ -3,7 +3,7 @@
 # restapi and restapi_test (for the tests) with the user that src/appsettings.json names, and loads the schema.
 set -e
 cd "$(dirname "$0")"
-if ! command -v mariadbd >/dev/null 2>&1; then
+if [ ! -x /usr/sbin/mariadbd ]; then
     apt-get update -q
     DEBIAN_FRONTEND=noninteractive apt-get install -y -q mariadb-server
 fi
