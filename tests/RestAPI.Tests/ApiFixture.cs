@@ -17,7 +17,7 @@ namespace RestAPI.Tests
     /// </summary>
     public class ApiFixture
     {
-        private const string ConnectionString =
+        public const string ConnectionString =
             "Server=localhost;Port=3306;Database=restapi_test;Uid=restapi;Pwd=restapi;";
 
         public ApiFixture()
