@@ -49,12 +49,7 @@ namespace RestAPI.Models
 
         public override int GetHashCode()
         {
-            // The multiply may overflow for large ids. unchecked keeps it wrapping rather than
-            // throwing in a checked build.
-            unchecked
-            {
-                return (Id*397) ^ (Word != null ? Word.GetHashCode() : 0);
-            }
+            return Word != null ? Word.GetHashCode() : 0;
         }
 
         /// <summary>

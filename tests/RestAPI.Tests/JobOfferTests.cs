@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -80,6 +81,12 @@ namespace RestAPI.Tests
             Assert.Equal(new[] {2, 4}, updated.Graduations.Select(graduation => graduation.Id).OrderBy(id => id));
             Assert.Equal(new[] {5}, updated.FieldsOfActivities.Select(field => field.Id));
             Assert.Equal(new[] {"Java", "SQL"}, updated.Slogans.Select(slogan => slogan.Word).OrderBy(word => word));
+        }
+
+        [Fact]
+        public void Slogans_WithTheSameWord_AreOneSetEntry()
+        {
+            Assert.Contains(new Slogan(2, "C#"), new HashSet<Slogan> {new Slogan(1, "C#")});
         }
 
         [Fact]
