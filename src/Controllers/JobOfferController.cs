@@ -112,6 +112,7 @@ namespace RestAPI.Controllers
 
         private async Task<bool> CreateSlogan(JobOffer value)
         {
+            List<Slogan> newSlogans = value.Slogans.Where(slogan => !DataManager.Instance.Slogans.Contains(slogan)).ToList();
             using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
             {
                 connection.Open();
@@ -120,14 +121,14 @@ namespace RestAPI.Controllers
                     Connection = connection
                 };
                 string sqlCommandText = "INSERT INTO Schluesselwort(Wort) VALUES";
-                for (int i = 0; i < value.Slogans.Count; i++)
+                for (int i = 0; i < newSlogans.Count; i++)
                 {
                     sqlCommandText += "(@Wort" + i + "),";
-                    sqlCommand.Parameters.AddWithValue("Wort" + i, value.Slogans[i].Word);
+                    sqlCommand.Parameters.AddWithValue("Wort" + i, newSlogans[i].Word);
                 }
                 sqlCommand.CommandText = sqlCommandText.Remove(sqlCommandText.Length - 1);
 
-                if (await sqlCommand.ExecuteNonQueryAsync() != value.Slogans.Count)
+                if (newSlogans.Count != 0 && await sqlCommand.ExecuteNonQueryAsync() != newSlogans.Count)
                     return false;
             }
 
@@ -277,21 +278,22 @@ namespace RestAPI.Controllers
 
             if (insertedSlogans.Count != 0)
             {
+                List<Slogan> newSlogans = insertedSlogans.Where(slogan => !DataManager.Instance.Slogans.Contains(slogan)).ToList();
                 using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
                 {
                     connection.Open();
                     MySqlCommand sqlCommand = new MySqlCommand();
                     string command = "INSERT INTO Schluesselwort(Wort) VALUES";
-                    for (int i = 0; i < insertedSlogans.Count; i++)
+                    for (int i = 0; i < newSlogans.Count; i++)
                     {
                         command += "(@Wort" + i + "),";
-                        sqlCommand.Parameters.AddWithValue("Wort" + i, insertedSlogans[i].Word);
+                        sqlCommand.Parameters.AddWithValue("Wort" + i, newSlogans[i].Word);
                     }
                     command = command.Remove(command.Length - 1);
                     sqlCommand.CommandText = command;
                     sqlCommand.Connection = connection;
 
-                    if (sqlCommand.ExecuteNonQuery() == 0)
+                    if (newSlogans.Count != 0 && sqlCommand.ExecuteNonQuery() == 0)
                         return StatusCode(304);
                 }
                 using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
@@ -318,14 +320,15 @@ namespace RestAPI.Controllers
                 {
                     connection.Open();
                     MySqlCommand sqlCommand = new MySqlCommand();
-                    string command = "DELETE FROM Schluesselwort WHERE Wort IN (";
+                    string command = "DELETE FROM Stellenangebot_Schluesselwort WHERE Stellenangebot_Id = @Stellenangebot_Id AND Schluesselwort_Id IN (SELECT Id FROM Schluesselwort WHERE Wort IN (";
+                    sqlCommand.Parameters.AddWithValue("Stellenangebot_Id", value.Id);
                     for (int i = 0; i < deletedSlogans.Count; i++)
                     {
                         command += "@Wort" + i + ",";
                         sqlCommand.Parameters.AddWithValue("Wort" + i, deletedSlogans[i].Word);
                     }
                     command = command.Remove(command.Length - 1);
-                    command += ")";
+                    command += "))";
                     sqlCommand.CommandText = command;
                     sqlCommand.Connection = connection;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using MySql.Data.MySqlClient;
 using RestAPI.Models;
 using Xunit;
 
@@ -63,10 +64,10 @@ namespace RestAPI.Tests
         [Fact]
         public async Task Update_ChangesOfferAndAddsAndRemovesListEntries()
         {
-            await _api.CreateOffer(105, "{\"word\":\"Java\"}");
+            await _api.CreateOffer(105, "{\"word\":\"Java\"},{\"word\":\"C#\"}");
             JobOffer offer = await _api.CreateOffer(106, "{\"word\":\"C#\"},{\"word\":\"SQL\"}");
 
-            // "Java" is already another offer's word.
+            // "Java" and the removed "C#" are also another offer's words.
             HttpResponseMessage response = await _api.Client.PutAsync("api/JobOffer/" + offer.Id, ApiFixture.Json(
                 "{\"id\":" + offer.Id + ",\"company\":{\"id\":107},\"jobType\":{\"id\":3}," +
                 "\"dateOfEmployment\":\"2027-10-01\",\"pdf\":{\"id\":" + offer.Pdf.Id + ",\"file\":\"JVBERi0xLjYK\"}," +
@@ -81,6 +82,14 @@ namespace RestAPI.Tests
             Assert.Equal(new[] {2, 4}, updated.Graduations.Select(graduation => graduation.Id).OrderBy(id => id));
             Assert.Equal(new[] {5}, updated.FieldsOfActivities.Select(field => field.Id));
             Assert.Equal(new[] {"Java", "SQL"}, updated.Slogans.Select(slogan => slogan.Word).OrderBy(word => word));
+            Assert.Equal(new[] {"C#", "Java"},
+                (await _api.FindOffer(105)).Slogans.Select(slogan => slogan.Word).OrderBy(word => word));
+            using (MySqlConnection connection = new MySqlConnection(ApiFixture.ConnectionString))
+            {
+                connection.Open();
+                Assert.Equal(2L, new MySqlCommand("SELECT COUNT(*) FROM Schluesselwort WHERE Wort IN ('C#', 'Java')",
+                    connection).ExecuteScalar());
+            }
         }
 
         [Fact]
