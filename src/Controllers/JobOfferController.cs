@@ -49,6 +49,7 @@ namespace RestAPI.Controllers
 
                 if (sqlCommandPdf.ExecuteNonQuery() != 1)
                     return StatusCode(304);
+                value.Pdf.Id = (int) sqlCommandPdf.LastInsertedId;
             }
 
             using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
@@ -57,15 +58,17 @@ namespace RestAPI.Controllers
                 MySqlCommand sqlCommand = new MySqlCommand
                 {
                     CommandText =
-                        "INSERT INTO Stellenangebot(Firma_Id,Stellenart_Id,Einstelldatum,PDF_Id,Deaktiviert) VALUES(@Firma_Id,@Stellenart_Id,@Einstelldatum,(SELECT MAX(Id) FROM PDF),NULL)"
+                        "INSERT INTO Stellenangebot(Firma_Id,Stellenart_Id,Einstelldatum,PDF_Id,Deaktiviert) VALUES(@Firma_Id,@Stellenart_Id,@Einstelldatum,@PDF_Id,NULL)"
                 };
                 sqlCommand.Parameters.AddWithValue("Firma_Id", value.Company.Id);
                 sqlCommand.Parameters.AddWithValue("Stellenart_Id", value.JobType.Id);
                 sqlCommand.Parameters.AddWithValue("Einstelldatum", value.DateOfEmployment);
+                sqlCommand.Parameters.AddWithValue("PDF_Id", value.Pdf.Id);
                 sqlCommand.Connection = connection;
 
                 if (sqlCommand.ExecuteNonQuery() != 1)
                     return StatusCode(304);
+                value.Id = (int) sqlCommand.LastInsertedId;
 
                 DataManager.Instance.GetData();
             }
@@ -77,9 +80,10 @@ namespace RestAPI.Controllers
                     MySqlCommand sqlCommand = new MySqlCommand();
                     string command = value.Graduations.Aggregate("INSERT INTO Stellenangebot_Abschluss (Stellenangebot_Id,Abschluss_Id) VALUES",
                         (current, graduation) =>
-                            current + "((SELECT MAX(Id) FROM Stellenangebot)," + graduation.Id + "),");
+                            current + "(@Stellenangebot_Id," + graduation.Id + "),");
                     command = command.Remove(command.Length - 1);
                     sqlCommand.CommandText = command;
+                    sqlCommand.Parameters.AddWithValue("Stellenangebot_Id", value.Id);
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() != value.Graduations.Count())
@@ -94,9 +98,10 @@ namespace RestAPI.Controllers
                     MySqlCommand sqlCommand = new MySqlCommand();
                     string command = value.FieldsOfActivities.Aggregate("INSERT INTO Stellenangebot_Taetigkeitsfeld (Stellenangebot_Id,Taetigkeitsfeld_Id) VALUES",
                         (current, fieldOfActivity) =>
-                            current + "((SELECT MAX(Id) FROM Stellenangebot)," + fieldOfActivity.Id + "),");
+                            current + "(@Stellenangebot_Id," + fieldOfActivity.Id + "),");
                     command = command.Remove(command.Length - 1);
                     sqlCommand.CommandText = command;
+                    sqlCommand.Parameters.AddWithValue("Stellenangebot_Id", value.Id);
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() != value.FieldsOfActivities.Count())
@@ -140,9 +145,10 @@ namespace RestAPI.Controllers
                     Connection = connection
                 };
                 string sqlCommandText = "INSERT INTO Stellenangebot_Schluesselwort(Stellenangebot_Id,Schluesselwort_Id) VALUES";
+                sqlCommand.Parameters.AddWithValue("Stellenangebot_Id", value.Id);
                 for (int i = 0; i < value.Slogans.Count; i++)
                 {
-                    sqlCommandText += "((SELECT MAX(ID)FROM Stellenangebot),(SELECT ID FROM Schluesselwort WHERE Wort = @Wort" + i + " LIMIT 1)),";
+                    sqlCommandText += "(@Stellenangebot_Id,(SELECT ID FROM Schluesselwort WHERE Wort = @Wort" + i + " LIMIT 1)),";
                     sqlCommand.Parameters.AddWithValue("Wort" + i, value.Slogans[i].Word);
                 }
                 sqlCommandText = sqlCommandText.Remove(sqlCommandText.Length - 1);

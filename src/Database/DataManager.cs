@@ -2,14 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using MySql.Data.MySqlClient;
 using RestAPI.Models;
 
 namespace RestAPI.Database
 {
     /// <summary>
-    /// Caches every table that the routes read. GetData reloads all lists; the models' mappings
-    /// look up the lists loaded before them through Instance.
+    /// Caches every table that the routes read. GetData reloads all lists, one call at a time; the
+    /// models' mappings look up the lists loaded before them through Instance. The job offers are
+    /// handed out once their lists are filled, so JobOfferSlogan still sees the previous ones.
     /// </summary>
     public class DataManager
     {
@@ -22,23 +24,26 @@ namespace RestAPI.Database
         public List<JobOffer> JobOffers { get; private set; } = new List<JobOffer>();
         public List<UserJobOffer> UserJobOffers { get; private set; } = new List<UserJobOffer>();
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void GetData()
         {
             using (MySqlConnection connection = DBZugriff.Instance.GetMySqlConnection())
             {
                 connection.Open();
+                // One snapshot for all reads, so no link names a row that was added after its table was read.
+                connection.BeginTransaction();
                 JobTypes = Read(connection, "SELECT Id, Bezeichnung FROM Stellenart", JobType.ListMapping);
                 Statuses = Read(connection, "SELECT Id, Bezeichnung FROM Status", Status.ListMapping);
                 Users = Read(connection, "SELECT Id, Winuser FROM Benutzer", User.ListMapping);
                 Slogans = Read(connection, "SELECT Id, Wort FROM Schluesselwort", Slogan.ListMapping);
-                JobOffers = Read(connection,
+                List<JobOffer> jobOffers = Read(connection,
                     "SELECT Id, Firma_Id, Stellenart_Id, Einstelldatum, PDF_Id, Deaktiviert FROM Stellenangebot",
                     JobOffer.ListMapping);
 
                 List<JobOfferSlogan> jobOfferSlogans = Read(connection,
                     "SELECT Stellenangebot_Id, Schluesselwort_Id FROM Stellenangebot_Schluesselwort",
                     JobOfferSlogan.ListMapping);
-                foreach (JobOffer jobOffer in JobOffers)
+                foreach (JobOffer jobOffer in jobOffers)
                 {
                     jobOffer.Graduations = Read(connection,
                         "SELECT Abschluss_Id FROM Stellenangebot_Abschluss WHERE Stellenangebot_Id = @Id",
@@ -49,6 +54,7 @@ namespace RestAPI.Database
                     jobOffer.Slogans = jobOfferSlogans.Where(link => link.JobOffer.Id == jobOffer.Id)
                         .Select(link => link.Slogan).ToList();
                 }
+                JobOffers = jobOffers;
 
                 UserJobOffers = Read(connection,
                     "SELECT Benutzer_Id, Stellenangobt_Id, Status_Id FROM Benutzer_Stellenangebot",

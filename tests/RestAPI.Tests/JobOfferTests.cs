@@ -34,6 +34,16 @@ namespace RestAPI.Tests
         }
 
         [Fact]
+        public async Task Create_Concurrently_LinksEachOfferToItsOwnRows()
+        {
+            JobOffer[] offers = await Task.WhenAll(Enumerable.Range(110, 8)
+                .Select(companyId => _api.CreateOffer(companyId, "{\"word\":\"Word" + companyId + "\"}")));
+
+            Assert.Equal(8, offers.Select(offer => offer.Pdf.Id).Distinct().Count());
+            Assert.All(offers, offer => Assert.Equal("Word" + offer.Company.Id, Assert.Single(offer.Slogans).Word));
+        }
+
+        [Fact]
         public async Task ListActive_LeavesOutDisabledOffers()
         {
             JobOffer active = await _api.CreateOffer(102);
