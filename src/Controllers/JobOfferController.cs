@@ -163,6 +163,7 @@ namespace RestAPI.Controllers
         [HttpPut("{id}")]
         public IActionResult Put(int id, [FromBody] JobOffer value)
         {
+            value.Id = id;
             using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
             {
                 connection.Open();
