@@ -354,15 +354,15 @@ namespace RestAPI.Controllers
             using (MySqlConnection connection = DBZugriff.Instance.GetMySqlConnection())
             {
                 connection.Open();
-                MySqlCommand sqlCommandDeactivateJobOffer = new MySqlCommand
+                MySqlCommand sqlCommandActivateJobOffer = new MySqlCommand
                 {
                     CommandText = "UPDATE Stellenangebot SET Deaktiviert = @Deaktiviert WHERE Id = @Id"
                 };
-                sqlCommandDeactivateJobOffer.Parameters.AddWithValue("Id", id);
-                sqlCommandDeactivateJobOffer.Parameters.AddWithValue("Deaktiviert", DBNull.Value);
-                sqlCommandDeactivateJobOffer.Connection = connection;
+                sqlCommandActivateJobOffer.Parameters.AddWithValue("Id", id);
+                sqlCommandActivateJobOffer.Parameters.AddWithValue("Deaktiviert", DBNull.Value);
+                sqlCommandActivateJobOffer.Connection = connection;
 
-                if (sqlCommandDeactivateJobOffer.ExecuteNonQuery() == 0)
+                if (sqlCommandActivateJobOffer.ExecuteNonQuery() == 0)
                     return StatusCode(304);
                 DataManager.Instance.GetData();
                 return StatusCode(200);

@@ -94,14 +94,14 @@ namespace RestAPI.Controllers
         {
 
 
-            using (MySqlConnection comm = new MySqlConnection(DBZugriff.Instance.ConnectionString))
+            using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
             {
-                comm.Open();
+                connection.Open();
 
-                var cmd = comm.CreateCommand();
-                var transaction = comm.BeginTransaction();
+                var cmd = connection.CreateCommand();
+                var transaction = connection.BeginTransaction();
 
-                cmd.Connection = comm;
+                cmd.Connection = connection;
                 cmd.Transaction = transaction;
 
                 try

@@ -16,11 +16,11 @@ namespace RestAPI.Controllers
         [HttpGet]
         public IActionResult Get()
         {
-            List<UserJobOffer> collectionOfAllJobOffers = DataManager.Instance.UserJobOffers;
+            List<UserJobOffer> collectionOfAllUserJobOffers = DataManager.Instance.UserJobOffers;
 
-            if (collectionOfAllJobOffers.ToList().Count != 0)
+            if (collectionOfAllUserJobOffers.ToList().Count != 0)
             {
-                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(collectionOfAllJobOffers.ToList())); //collectionOfAllJobOffers as json as string
+                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(collectionOfAllUserJobOffers.ToList())); //collectionOfAllUserJobOffers as json as string
             }
             else
             {

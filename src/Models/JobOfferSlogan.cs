@@ -41,7 +41,7 @@ namespace RestAPI.Models
             }
             // First, not FirstOrDefault: a slogan id that is not in the cached list throws
             // InvalidOperationException and aborts the whole list.
-            var slogan = DataManager.Instance.Slogans.First(status => status.Id == sloganId);
+            var slogan = DataManager.Instance.Slogans.First(s => s.Id == sloganId);
             return new JobOfferSlogan(jobOffer, slogan);
         }
 

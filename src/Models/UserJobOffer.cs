@@ -55,11 +55,11 @@ namespace RestAPI.Models
         /// </summary>
         public override bool Equals(object obj)
         {
-            var jobOffer = obj as UserJobOffer;
-            return jobOffer != null &&
-                   ReferenceEquals(jobOffer.JobOffer, JobOffer) &&
-                   ReferenceEquals(jobOffer.Status, Status) &&
-                   ReferenceEquals(jobOffer.User, User);
+            var userJobOffer = obj as UserJobOffer;
+            return userJobOffer != null &&
+                   ReferenceEquals(userJobOffer.JobOffer, JobOffer) &&
+                   ReferenceEquals(userJobOffer.Status, Status) &&
+                   ReferenceEquals(userJobOffer.User, User);
         }
 
         public override int GetHashCode()
