@@ -18,9 +18,9 @@ namespace RestAPI.Controllers
         {
             List<UserJobOffer> collectionOfAllUserJobOffers = DataManager.Instance.UserJobOffers;
 
-            if (collectionOfAllUserJobOffers.ToList().Count != 0)
+            if (collectionOfAllUserJobOffers.Count != 0)
             {
-                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(collectionOfAllUserJobOffers.ToList())); //collectionOfAllUserJobOffers as json as string
+                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(collectionOfAllUserJobOffers)); //collectionOfAllUserJobOffers as json as string
             }
             else
             {
