@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using RestAPI.Database;
 using RestAPI.Models;
@@ -20,8 +21,8 @@ namespace RestAPI.Controllers
             List<JobOffer> jobOffers =
                 DataManager.Instance.JobOffers.Where(jobOffer => jobOffer.Disabled == null).ToList();
             if (jobOffers.Count > 0)
-                return StatusCode(200, JsonConvert.SerializeObject(jobOffers));
-            return StatusCode(204);
+                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(jobOffers));
+            return StatusCode(StatusCodes.Status204NoContent);
         }
 
         [HttpGet("Teacher")]
@@ -30,8 +31,8 @@ namespace RestAPI.Controllers
             List<JobOffer> jobOffers = DataManager.Instance.JobOffers;
 
             if (jobOffers.Count > 0)
-                return StatusCode(200, JsonConvert.SerializeObject(jobOffers));
-            return StatusCode(204);
+                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(jobOffers));
+            return StatusCode(StatusCodes.Status204NoContent);
         }
 
         [HttpPost]
@@ -48,7 +49,7 @@ namespace RestAPI.Controllers
                 sqlCommandPdf.Connection = connection;
 
                 if (sqlCommandPdf.ExecuteNonQuery() != 1)
-                    return StatusCode(304);
+                    return StatusCode(StatusCodes.Status304NotModified);
                 value.Pdf.Id = (int) sqlCommandPdf.LastInsertedId;
             }
 
@@ -67,7 +68,7 @@ namespace RestAPI.Controllers
                 sqlCommand.Connection = connection;
 
                 if (sqlCommand.ExecuteNonQuery() != 1)
-                    return StatusCode(304);
+                    return StatusCode(StatusCodes.Status304NotModified);
                 value.Id = (int) sqlCommand.LastInsertedId;
 
                 DataManager.Instance.GetData();
@@ -87,7 +88,7 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() != value.Graduations.Count())
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
             if (value.FieldsOfActivities.Any())
@@ -105,14 +106,14 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() != value.FieldsOfActivities.Count())
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
             if (value.Slogans.Any() && !CreateSlogan(value).Result)
-                return StatusCode(304);
+                return StatusCode(StatusCodes.Status304NotModified);
 
             DataManager.Instance.GetData();
-            return StatusCode(201);
+            return StatusCode(StatusCodes.Status201Created);
         }
 
         private async Task<bool> CreateSlogan(JobOffer value)
@@ -176,7 +177,7 @@ namespace RestAPI.Controllers
                 sqlCommand.Connection = connection;
 
                 if(sqlCommand.ExecuteNonQuery() == 0)
-                    return StatusCode(304);
+                    return StatusCode(StatusCodes.Status304NotModified);
             }
             using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
             {
@@ -193,7 +194,7 @@ namespace RestAPI.Controllers
                 sqlCommand.Connection = connection;
 
                 if (sqlCommand.ExecuteNonQuery() == 0)
-                    return StatusCode(304);
+                    return StatusCode(StatusCodes.Status304NotModified);
 
                 DataManager.Instance.GetData();
             }
@@ -215,7 +216,7 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() == 0)
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
             if (deletedGraduations.Count != 0)
@@ -233,7 +234,7 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() == 0)
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
             List<FieldOfActivity> deletedFieldsOfActivities =
@@ -254,7 +255,7 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() == 0)
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
             if (deletedFieldsOfActivities.Count != 0)
@@ -275,7 +276,7 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() == 0)
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
             List<Slogan> deletedSlogans =
@@ -301,7 +302,7 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (newSlogans.Count != 0 && sqlCommand.ExecuteNonQuery() == 0)
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
                 using (MySqlConnection connection = new MySqlConnection(DBZugriff.Instance.ConnectionString))
                 {
@@ -318,7 +319,7 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() == 0)
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
             if (deletedSlogans.Count != 0)
@@ -340,12 +341,12 @@ namespace RestAPI.Controllers
                     sqlCommand.Connection = connection;
 
                     if (sqlCommand.ExecuteNonQuery() == 0)
-                        return StatusCode(304);
+                        return StatusCode(StatusCodes.Status304NotModified);
                 }
             }
 
             DataManager.Instance.GetData();
-            return StatusCode(200);
+            return StatusCode(StatusCodes.Status200OK);
         }
 
         [HttpPut("activate/{id}")]
@@ -363,9 +364,9 @@ namespace RestAPI.Controllers
                 sqlCommandActivateJobOffer.Connection = connection;
 
                 if (sqlCommandActivateJobOffer.ExecuteNonQuery() == 0)
-                    return StatusCode(304);
+                    return StatusCode(StatusCodes.Status304NotModified);
                 DataManager.Instance.GetData();
-                return StatusCode(200);
+                return StatusCode(StatusCodes.Status200OK);
             }
         }
 
@@ -384,9 +385,9 @@ namespace RestAPI.Controllers
                 sqlCommandDeactivateJobOffer.Connection = connection;
 
                 if (sqlCommandDeactivateJobOffer.ExecuteNonQuery() == 0)
-                    return StatusCode(304);
+                    return StatusCode(StatusCodes.Status304NotModified);
                 DataManager.Instance.GetData();
-                return StatusCode(200);
+                return StatusCode(StatusCodes.Status200OK);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using RestAPI.Database;
 using RestAPI.Models;
@@ -16,8 +17,8 @@ namespace RestAPI.Controllers
         {
             List<JobType> jobTypes = DataManager.Instance.JobTypes;
             if (jobTypes.Count > 0)
-                return StatusCode(200, JsonConvert.SerializeObject(jobTypes));
-            return StatusCode(204);
+                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(jobTypes));
+            return StatusCode(StatusCodes.Status204NoContent);
         }
 
         [HttpGet("{id}")]
@@ -25,8 +26,8 @@ namespace RestAPI.Controllers
         {
             JobType jobType = DataManager.Instance.JobTypes.FirstOrDefault(type => type.Id == id);
             if (jobType != null)
-                return StatusCode(200, JsonConvert.SerializeObject(jobType));
-            return StatusCode(204);
+                return StatusCode(StatusCodes.Status200OK, JsonConvert.SerializeObject(jobType));
+            return StatusCode(StatusCodes.Status204NoContent);
         }
     }
 }

@@ -59,12 +59,12 @@ namespace RestAPI.Controllers
                 cmd.Connection = connection;
                 if (cmd.ExecuteNonQuery() == 0)
                 {
-                    return StatusCode(304);
+                    return StatusCode(StatusCodes.Status304NotModified);
                 }
                 else
                 {
                     DataManager.Instance.GetData();
-                    return StatusCode(200);
+                    return StatusCode(StatusCodes.Status200OK);
                 }
             }
         }
